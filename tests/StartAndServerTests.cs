@@ -26,6 +26,8 @@ public class StartTests : ModTest
         Assert.Equal("Mod Menu", mod.name);
         Assert.NotNull(mod.GetComponent<PlayerUtilitiesBehaviour>());
         Assert.Single(Active<PlayerUtilitiesBehaviour>());
+        // Starts the mod, so that quitting after the test stops its server.
+        Engine.Frame(FrameLength);
     }
 }
 
