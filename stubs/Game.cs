@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Lean.Pool;
 using MyBox;
 using TMPro;
 using UnityEngine;
@@ -61,7 +60,7 @@ public class CustomerGenerator : Singleton<CustomerGenerator>
 {
     public void DeSpawn(Customer customer)
     {
-        LeanPool.Despawn(customer);
+        customer.gameObject.SetActive(false);
         Debug.Log("[game] customer despawned");
     }
 }

@@ -86,6 +86,10 @@ namespace Lean.Pool
         /// <summary>
         /// Puts the clone back in the pool: it is deactivated, not destroyed.
         /// </summary>
-        public static void Despawn(GameObject clone) => clone.SetActive(false);
+        public static void Despawn(GameObject clone)
+        {
+            clone.SetActive(false);
+            Debug.Log($"[pool] {clone.name} despawned");
+        }
     }
 }
