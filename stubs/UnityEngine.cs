@@ -234,12 +234,17 @@ namespace UnityEngine
 
         private static MonoBehaviour[] Running() => Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.enabled).ToArray();
 
-        private static void CallAll(string method)
+        /// <summary>
+        /// Calls the method on the started behaviours, or with <paramref name="starting"/> on those not started yet;
+        /// one that an earlier call in the pass hid or disabled is passed over.
+        /// </summary>
+        private static void CallAll(string method, bool starting = false)
         {
-            foreach (MonoBehaviour behaviour in Running().Where(b => b.started))
+            foreach (MonoBehaviour behaviour in Running().Where(b => b.started != starting))
             {
                 if (behaviour.Active && behaviour.enabled)
                 {
+                    behaviour.started = true;
                     Call(behaviour, method);
                 }
             }
@@ -252,11 +257,7 @@ namespace UnityEngine
         {
             frameCount++;
             Time.deltaTime = deltaTime;
-            foreach (MonoBehaviour behaviour in Running().Where(b => !b.started))
-            {
-                behaviour.started = true;
-                Call(behaviour, "Start");
-            }
+            CallAll("Start", starting: true);
             CallAll("Update");
             foreach (Coroutine coroutine in coroutines.ToArray())
             {
