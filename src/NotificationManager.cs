@@ -74,9 +74,9 @@ public class NotificationManager : MonoBehaviour
     private IEnumerator ShowAndHideNotification()
     {
         // About 0.1 s fade in, 3 s visible, then 0.3 s fade out.
-        yield return StartCoroutine(Fade(notificationCanvasGroup, 0.1f));
+        yield return Fade(notificationCanvasGroup, 0.1f);
         yield return new WaitForSeconds(3f);
-        yield return StartCoroutine(FadeOut(notificationCanvasGroup, 0.3f));
+        yield return FadeOut(notificationCanvasGroup, 0.3f);
     }
 
     private IEnumerator Fade(CanvasGroup group, float duration)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using MyBox;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,7 +45,7 @@ public static class RequestHandler
                     float amount = 100f;
                     if (body.ContainsKey("amount") && !string.IsNullOrEmpty(body["amount"]))
                     {
-                        if (float.TryParse(body["amount"], out float parsedAmount))
+                        if (float.TryParse(body["amount"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedAmount))
                         {
                             amount = parsedAmount;
                         }

@@ -76,9 +76,10 @@ public class SupermarketSimulatorTikTok : MonoBehaviour
     {
         while (httpListener.IsListening && !isRunning)
         {
+            HttpListenerContext context = null;
             try
             {
-                var context = httpListener.GetContext();
+                context = httpListener.GetContext();
                 HttpListenerRequest request = context.Request;
                 HttpListenerResponse response = context.Response;
 
@@ -115,6 +116,7 @@ public class SupermarketSimulatorTikTok : MonoBehaviour
             }
             catch (Exception ex)
             {
+                context?.Response.Abort();
                 if (!isRunning)
                 {
                     UnityEngine.Debug.LogError("Error: " + ex.ToString());

@@ -167,7 +167,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         private readonly MonoBehaviour owner;
-        private readonly IEnumerator routine;
+        private readonly Stack<IEnumerator> routines = new Stack<IEnumerator>();
         private object waitingFor;
         private float waited;
         private int stepFrame;
@@ -176,7 +176,7 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
+            routines.Push(routine);
             Step();
         }
 
@@ -184,18 +184,23 @@ namespace UnityEngine
         {
             stepFrame = Engine.frameCount;
             waited = 0f;
-            if (routine.MoveNext())
+            while (routines.Count > 0)
             {
-                waitingFor = routine.Current;
+                if (!routines.Peek().MoveNext())
+                {
+                    routines.Pop();
+                    continue;
+                }
+                waitingFor = routines.Peek().Current;
+                if (!(waitingFor is IEnumerator nested)) return;
+                routines.Push(nested);
             }
-            else
-            {
-                done = true;
-            }
+            done = true;
         }
 
         /// <summary>
-        /// Goes on after all updates: null waits one frame, WaitForSeconds game time, a Coroutine its end.
+        /// Goes on after all updates: null waits one frame, WaitForSeconds game time, a Coroutine its end;
+        /// a yielded IEnumerator runs inside this one, so stopping this one stops it too.
         /// </summary>
         internal void Tick(float deltaTime)
         {

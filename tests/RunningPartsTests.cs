@@ -96,7 +96,13 @@ public class DestroyProductTests : ModTest
 
         Frames(2f);
         Assert.Equal(1f, Alpha);
-        Frames(1.5f);
+        Frames(1.2f);
+        Assert.InRange(Alpha, 0.1f, 0.9f);
+        Send("destroyproduct");
+
+        Frames(1f);
+        Assert.Equal(1f, Alpha);
+        Frames(3f);
         Assert.Equal(0f, Alpha);
     }
 
