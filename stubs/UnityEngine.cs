@@ -199,7 +199,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Goes on after all updates: null waits one frame, WaitForSeconds game time, a Coroutine its end;
+        /// Goes on after all updates: null waits one frame, WaitForSeconds game time;
         /// a yielded IEnumerator runs inside this one, so stopping this one stops it too.
         /// </summary>
         internal void Tick(float deltaTime)
@@ -211,7 +211,6 @@ namespace UnityEngine
             }
             if (stepFrame == Engine.frameCount) return;
             if (waitingFor is WaitForSeconds wait && (waited += deltaTime) < wait.seconds) return;
-            if (waitingFor is Coroutine inner && !inner.done) return;
             Step();
         }
     }
