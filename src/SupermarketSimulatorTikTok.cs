@@ -13,7 +13,7 @@ using Newtonsoft.Json;
 public class SupermarketSimulatorTikTok : MonoBehaviour
 {
     private HttpListener httpListener;
-    private bool isRunning = false;
+    private bool isStopping = false;
 
     void Start()
     {
@@ -56,7 +56,7 @@ public class SupermarketSimulatorTikTok : MonoBehaviour
         {
             if (httpListener != null && httpListener.IsListening)
             {
-                isRunning = true;
+                isStopping = true;
                 httpListener.Stop();
                 httpListener.Close();
             }
@@ -74,7 +74,7 @@ public class SupermarketSimulatorTikTok : MonoBehaviour
 
     private void ProcessRequests(object state)
     {
-        while (httpListener.IsListening && !isRunning)
+        while (httpListener.IsListening && !isStopping)
         {
             HttpListenerContext context = null;
             try
@@ -117,7 +117,7 @@ public class SupermarketSimulatorTikTok : MonoBehaviour
             catch (Exception ex)
             {
                 context?.Response.Abort();
-                if (!isRunning)
+                if (!isStopping)
                 {
                     UnityEngine.Debug.LogError("Error: " + ex.ToString());
                 }
