@@ -74,12 +74,12 @@ public class NotificationManager : MonoBehaviour
     private IEnumerator ShowAndHideNotification()
     {
         // About 0.1 s fade in, 3 s visible, then 0.3 s fade out.
-        yield return Fade(notificationCanvasGroup, 0.1f);
+        yield return FadeIn(notificationCanvasGroup, 0.1f);
         yield return new WaitForSeconds(3f);
         yield return FadeOut(notificationCanvasGroup, 0.3f);
     }
 
-    private IEnumerator Fade(CanvasGroup group, float duration)
+    private IEnumerator FadeIn(CanvasGroup group, float duration)
     {
         float elapsed = 0f;
         // Starts from the current alpha, so a message arriving mid-fade continues from there.
