@@ -152,7 +152,7 @@ public static class PlayerUtilities
     /// child without TextMeshPro is destroyed and rebuilt. Destroy takes effect at frame end, so
     /// for that frame both objects exist.
     /// </summary>
-    private static void SpawnName(GameObject parentObject, string buyersName)
+    private static void SpawnName(GameObject parentObject, string viewerName)
     {
         Transform existingText = parentObject.transform.Find("NpcName3DText");
         if (existingText != null)
@@ -161,7 +161,7 @@ public static class PlayerUtilities
 
             if (tmpOld != null)
             {
-                tmpOld.text = buyersName;
+                tmpOld.text = viewerName;
                 tmpOld.fontStyle = FontStyles.Bold;
                 // Reused labels get each RGB channel in [0.7, 1], which gives light tints.
                 tmpOld.color = new Color(UnityEngine.Random.Range(0.7f, 1.0f), UnityEngine.Random.Range(0.7f, 1.0f), UnityEngine.Random.Range(0.7f, 1.0f), 1f);
@@ -180,7 +180,7 @@ public static class PlayerUtilities
         textObj.transform.localScale = Vector3.one;
 
         TextMeshPro tmpName = textObj.AddComponent<TextMeshPro>();
-        tmpName.text = buyersName;
+        tmpName.text = viewerName;
         tmpName.fontStyle = FontStyles.Bold;
         tmpName.fontSize = 1.5f;
         tmpName.alignment = TextAlignmentOptions.Center;
