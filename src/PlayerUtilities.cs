@@ -142,9 +142,8 @@ public static class PlayerUtilities
     private static TMP_FontAsset LoadFont(string fontName)
     {
         TMP_FontAsset[] fonts = Resources.FindObjectsOfTypeAll<TMP_FontAsset>();
-        TMP_FontAsset fontAsset = fonts.FirstOrDefault(f => f.name == fontName);
         // Returns null when no loaded font asset has exactly this name.
-        return fontAsset != null ? fontAsset : null;
+        return fonts.FirstOrDefault(f => f.name == fontName);
     }
 
     /// <summary>
@@ -208,9 +207,7 @@ public static class PlayerUtilities
         MoneyManager moneyManager = MoneyManager.Instance;
 
         // A negative amount lowers the balance but is still reported as Income to listeners.
-        float newMoney = moneyManager.Money + moneyCount;
-
-        moneyManager.Money = newMoney;
+        moneyManager.Money += moneyCount;
 
         moneyManager.onMoneyTransition?.Invoke(moneyCount, MoneyManager.TransitionType.Income);
 

@@ -114,7 +114,7 @@ public class PlayerUtilitiesBehaviour : MonoBehaviour
                 {
                     if (navigator != null)
                     {
-                        LeanPool.Despawn(navigator as Component);
+                        LeanPool.Despawn(navigator);
                     }
                 }
             }
@@ -147,7 +147,7 @@ public class PlayerUtilitiesBehaviour : MonoBehaviour
             {
                 foreach (Customer customer in customers)
                 {
-                    if (customer != null && !(customer.gameObject.GetComponent<DisplaySlot>() != null))
+                    if (customer != null && customer.gameObject.GetComponent<DisplaySlot>() == null)
                     {
                         if (PlayerUtilities.ManualCustomers == null || !PlayerUtilities.ManualCustomers.Contains(customer))
                         {
@@ -171,7 +171,7 @@ public class PlayerUtilitiesBehaviour : MonoBehaviour
                     {
                         if (PlayerUtilities.ManualNPCTraffic == null || !PlayerUtilities.ManualNPCTraffic.Contains(navigator))
                         {
-                            LeanPool.Despawn(navigator as Component);
+                            LeanPool.Despawn(navigator);
                         }
                     }
                 }
